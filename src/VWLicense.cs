@@ -135,6 +135,7 @@ namespace VWChecker
                     if (reply.Status == System.Net.NetworkInformation.IPStatus.Success)
                     {
                         System.Net.WebClient client = new System.Net.WebClient();
+                        client.BaseAddress = Environment.GetEnvironmentVariable("VWLICENSE_SERVER");
                         string url = License().AppliactionName
                             + "|" + License().ProductName;
                         string licensestatus = VMCommon.VMStringCipher.Decrypt(VMDeviceId.getDeviceId("1"), "6hb85LUSP84S");
@@ -454,6 +455,7 @@ namespace VWChecker
                 string url = License().AppliactionName
                 + "|" + License().ProductName;
                 System.Net.WebClient client = new System.Net.WebClient();
+                client.BaseAddress = Environment.GetEnvironmentVariable("VWLICENSE_SERVER");
                 string result = client.DownloadString("KeepMe!getProductVersion!productName_equal_" + url + "!and_licenseKey_equal_" + licenseKey + "!clientMacAddress_equal_" + deviceInfo);
                 if (result.Contains("Success"))
                 {
