@@ -33,7 +33,7 @@ namespace VWChecker
         private string device_part3;
         private int days_left = 0;
         private string application_product_name;
-        public static System.Text.StringBuilder logStringBuilder = new System.Text.StringBuilder();
+        public static StringBuilder logStringBuilder = new StringBuilder();
         private bool fromBatch = false;
         private licenseType license_type;
         
